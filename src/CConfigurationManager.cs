@@ -18,27 +18,27 @@ namespace Allador.Windows.Controls
 
 		public static string ReadConfigString(Scope scope, string sKey, string sValueName, string sDefault)
 		{
-			return Convert.ToString(ReadConfigValue(scope, sKey, sValueName, sDefault));
+			return Convert.ToString(ReadConfigValue(sKey, sValueName, sDefault));
 		}
 
 		public static int ReadConfigInt(Scope scope, string sKey, string sValueName, int nDefault)
 		{
-			return Convert.ToInt32(ReadConfigValue(scope, sKey, sValueName, nDefault));
+			return Convert.ToInt32(ReadConfigValue(sKey, sValueName, nDefault));
 		}
 
 		public static void WriteConfigString(Scope scope, string sKey, string sValueName, string sValue)
 		{
-			WriteConfigValue(scope, sKey, sValueName, sValue);
+			WriteConfigValue(sKey, sValueName, sValue);
 		}
 
 		public static void WriteConfigInt(Scope scope, string sKey, string sValueName, int nValue)
 		{
-			WriteConfigValue(scope, sKey, sValueName, nValue);
+			WriteConfigValue(sKey, sValueName, nValue);
 		}
 
 		#region helper functions
 		// Scope.User is the only scope, so every key lives under the current user's hive
-		private static object ReadConfigValue(Scope scope, string sKey, string sValueName, object oDefault)
+		private static object ReadConfigValue(string sKey, string sValueName, object oDefault)
 		{
 			using(RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\" + sKey))
 			{
@@ -46,7 +46,7 @@ namespace Allador.Windows.Controls
 			}
 		}
 
-		private static void WriteConfigValue(Scope scope, string sKey, string sValueName, object oValue)
+		private static void WriteConfigValue(string sKey, string sValueName, object oValue)
 		{
 			using(RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\" + sKey))
 			{
