@@ -549,7 +549,7 @@ namespace Allador.Windows.Controls
 		public struct NMHDR
 		{//Information about a notification message
 			public IntPtr hwndFrom;
-			public int idFrom;
+			public IntPtr idFrom;
 			public int code;
 		};
 		
@@ -561,7 +561,7 @@ namespace Allador.Windows.Controls
 			public int uOldState;
 			public int uChanged;
 			public POINT ptAction;
-			public int lParam;
+			public IntPtr lParam;
 		};
 
 		public struct POINT

@@ -222,16 +222,19 @@ namespace Allador.Windows.Controls.Tests
 			lv.SelectedIndexChanging += (s, e) => { sRaised += "SelectedIndexChanging"; args = e; e.Cancel = true; };
 			lv.FocusedIndexChanging += (s, e) => { sRaised += "FocusedIndexChanging"; args = e; e.Cancel = true; };
 
-			CListView.NMLISTVIEW nm = new CListView.NMLISTVIEW();
-			nm.hdr.code = CListView.LVN_ITEMCHANGING;
-			nm.iItem = 1;
-			nm.uChanged = nChanged;
-			nm.uOldState = nOldState;
-			nm.uNewState = nNewState;
-			IntPtr lParam = Marshal.AllocHGlobal(Marshal.SizeOf(nm));
+			// Written at the native offsets: NMHDR is hwndFrom, idFrom (both pointer-sized) and
+			// code, padded to 3 pointers; iItem, iSubItem, uNewState, uOldState, uChanged follow.
+			int nHdr = 3 * IntPtr.Size, nSize = nHdr + 40 + IntPtr.Size;
+			IntPtr lParam = Marshal.AllocHGlobal(nSize);
 			try
 			{
-				Marshal.StructureToPtr(nm, lParam, false);
+				for(int i = 0; i < nSize; i += 4)
+					Marshal.WriteInt32(lParam, i, 0);
+				Marshal.WriteInt32(lParam, 2 * IntPtr.Size, CListView.LVN_ITEMCHANGING);
+				Marshal.WriteInt32(lParam, nHdr, 1);
+				Marshal.WriteInt32(lParam, nHdr + 8, nNewState);
+				Marshal.WriteInt32(lParam, nHdr + 12, nOldState);
+				Marshal.WriteInt32(lParam, nHdr + 16, nChanged);
 				IntPtr result = lv.Send(CListView.OCM_NOTIFY, lParam);
 				Assert.Equal(sEvent, sRaised);
 				Assert.Equal(sEvent != "" ? 1 : 0, result.ToInt32());
