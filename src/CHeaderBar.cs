@@ -221,6 +221,7 @@ namespace Allador.Windows.Controls
 			{
 				pe.Graphics.DrawLine(p, ClientRectangle.X + ClientRectangle.Width - 1, ClientRectangle.Y, ClientRectangle.X + ClientRectangle.Width - 1, ClientRectangle.Y + ClientRectangle.Height - 1);
 			}
+			p.Dispose();
 
 			Color c;
 			// Both office styles ignore ForeColor and use their own fixed text color; only the
@@ -238,18 +239,20 @@ namespace Allador.Windows.Controls
 				c = this.ForeColor;
 			}
 
+			b = new SolidBrush(c);
 			if (this.m_Image != null)
 			{
 				// With an image, the text starts after the image plus two 4-pixel gaps. For a
 				// 16-pixel image the text begins at x = 24. Both text and image are centered
 				// vertically.
-				pe.Graphics.DrawString(this.Text, this.Font, new SolidBrush(c), m_Image.Width + 4 + 4, (this.ClientRectangle.Height - this.FontHeight) / 2);
+				pe.Graphics.DrawString(this.Text, this.Font, b, m_Image.Width + 4 + 4, (this.ClientRectangle.Height - this.FontHeight) / 2);
 				pe.Graphics.DrawImage(this.m_Image, 4, (this.ClientRectangle.Height - this.m_Image.Height) / 2f);
 			}
 			else
 			{
-				pe.Graphics.DrawString(this.Text, this.Font, new SolidBrush(c), 4, (this.ClientRectangle.Height - this.FontHeight) / 2);
+				pe.Graphics.DrawString(this.Text, this.Font, b, 4, (this.ClientRectangle.Height - this.FontHeight) / 2);
 			}
+			b.Dispose();
 
 			// Calling the base last lets Paint event handlers draw on top of the finished bar.
 			base.OnPaint(pe);
@@ -260,7 +263,12 @@ namespace Allador.Windows.Controls
 			//determine direction we're going and invalidate the relevant areas
 			//this is overdrawing a bit, but the previous strategies (invalidating the whole control) turned out
 			//sluggish. this is, even when overdrawing some things a bit, a thousand times faster.
-			if (this.Width > m_mPreviousSize.Width)
+			//a change in height rescales the vertical gradient, so then the whole control is redrawn.
+			if (this.Height != m_mPreviousSize.Height)
+			{
+				this.Invalidate();
+			}
+			else if (this.Width > m_mPreviousSize.Width)
 			{
 				//we have grown since the last resize event, invalidate the new area (+2 for AA purposes)
 				System.Drawing.Rectangle Update = new System.Drawing.Rectangle(ClientRectangle.X + m_mPreviousSize.Width - 2, ClientRectangle.Y, Width - m_mPreviousSize.Width + 2, ClientRectangle.Height);

@@ -171,6 +171,7 @@ namespace Allador.Windows.Controls
 				{
 					pe.Graphics.DrawLine(OutlinePen, ClientRectangle.X + ClientRectangle.Width - 1, ClientRectangle.Y, ClientRectangle.X + ClientRectangle.Width - 1, ClientRectangle.Y + ClientRectangle.Height - 1);
 				}
+				OutlinePen.Dispose();
 			}
 
 			// The base call comes last, so Paint handlers draw over the gradient and the borders.

@@ -82,6 +82,7 @@ namespace Allador.Windows.Controls
                 {
                     pe.Graphics.DrawLine(p, ClientRectangle.X + ClientRectangle.Width - 1, ClientRectangle.Y, ClientRectangle.X + ClientRectangle.Width - 1, ClientRectangle.Y + ClientRectangle.Height - 2);
                 }
+				p.Dispose();
 			}
 
 		}
