@@ -45,13 +45,11 @@ namespace Allador.Windows.Controls
 		protected override void OnSubscribeControlEvents(Control c)
 		{
 			base.OnSubscribeControlEvents(c);
-			CheckBox CheckBoxControl = (CheckBox)c;
 		}
 
 		protected override void OnUnsubscribeControlEvents(Control c)
 		{
 			base.OnUnsubscribeControlEvents(c);
-			CheckBox CheckBoxControl = (CheckBox)c;
 		}
 	}
 }
