@@ -137,21 +137,21 @@ namespace Allador.Windows.Controls
 			if(sConfigKey != "")
 			{
 				// get the current widths
-				SetColWidths(CConfigurationManager.ReadConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "col_widths", ""));
-				SetColOrder(CConfigurationManager.ReadConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "col_order", ""));
+				SetColWidths(CConfigurationManager.ReadConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "col_widths", ""));
+				SetColOrder(CConfigurationManager.ReadConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "col_order", ""));
 				// This is null when sorting is disabled, and then the sort values are skipped. Any
 				// other comparer type makes the cast throw InvalidCastException.
 				ListViewColumnSorter lvwColumnSorter = (ListViewColumnSorter)ListViewItemSorter;
 				if(lvwColumnSorter != null)
 				{
-					int nSortColumn = CConfigurationManager.ReadConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "sort_column", 0);
+					int nSortColumn = CConfigurationManager.ReadConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "sort_column", 0);
 					// A stored column at or beyond the current column count falls back to column
 					// 0.
 					nSortColumn = nSortColumn < Columns.Count ? nSortColumn : 0;
 					lvwColumnSorter.SortColumn = nSortColumn;
 					// Only the comparer changes here. The item order and the header arrow stay as
 					// they are until Sort and SetColumnImage run.
-					lvwColumnSorter.Order = (SortOrder)CConfigurationManager.ReadConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "sort_order", (int)SortOrder.Ascending);
+					lvwColumnSorter.Order = (SortOrder)CConfigurationManager.ReadConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "sort_order", (int)SortOrder.Ascending);
 				}
 			}
 		}
@@ -163,13 +163,13 @@ namespace Allador.Windows.Controls
 		{
 			if(sConfigKey != "")
 			{
-				CConfigurationManager.WriteConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "col_widths", GetColWidths());
-				CConfigurationManager.WriteConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "col_order", GetColOrder());
+				CConfigurationManager.WriteConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "col_widths", GetColWidths());
+				CConfigurationManager.WriteConfigString(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "col_order", GetColOrder());
 				ListViewColumnSorter lvwColumnSorter = (ListViewColumnSorter)ListViewItemSorter;
 				if(lvwColumnSorter != null)
 				{
-					CConfigurationManager.WriteConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "sort_column", lvwColumnSorter.SortColumn);
-					CConfigurationManager.WriteConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name.ToString(), "sort_order", (int)lvwColumnSorter.Order);
+					CConfigurationManager.WriteConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "sort_column", lvwColumnSorter.SortColumn);
+					CConfigurationManager.WriteConfigInt(CConfigurationManager.Scope.User, sConfigKey + "\\" + Name, "sort_order", (int)lvwColumnSorter.Order);
 				}
 			}
 		}
@@ -817,8 +817,7 @@ namespace Allador.Windows.Controls
 
 					// Look to see if we have an existing group that matches
 					// this item's listview column value
-					ListViewGroup lvGroup = null;
-					lvGroup = Groups[sGroup];
+					ListViewGroup lvGroup = Groups[sGroup];
 					if(lvGroup == null)
 					{
 						// need a new group based on this item
@@ -869,8 +868,7 @@ namespace Allador.Windows.Controls
 
 				// Look to see if we have an existing group that matches
 				// this item's listview column value
-				ListViewGroup lvGroup = null;
-				lvGroup = Groups[sGroup];
+				ListViewGroup lvGroup = Groups[sGroup];
 				if(lvGroup == null)
 				{
 					// need a new group based on this item
@@ -900,7 +898,7 @@ namespace Allador.Windows.Controls
 				// Start the search after the current item
 				if(FocusedItem != null)
 				{
-					selectIndex = (int)FocusedItem.Index;
+					selectIndex = FocusedItem.Index;
 				}
 				selectIndex++;
 				int n = 0;
