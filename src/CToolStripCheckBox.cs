@@ -41,15 +41,5 @@ namespace Allador.Windows.Controls
 			// box.
 			CheckBoxControl.BackColor = Color.Transparent;
 		}
-
-		protected override void OnSubscribeControlEvents(Control c)
-		{
-			base.OnSubscribeControlEvents(c);
-		}
-
-		protected override void OnUnsubscribeControlEvents(Control c)
-		{
-			base.OnUnsubscribeControlEvents(c);
-		}
 	}
 }
